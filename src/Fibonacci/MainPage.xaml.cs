@@ -33,10 +33,11 @@ namespace Fibonacci
         /// </summary>
         private PhoneApplicationService phoneAppService = PhoneApplicationService.Current;
         /// <summary>
-        /// The timer only advances the number after the consent prompt has been answered; until
-        /// then, ticks do nothing.
+        /// The timer only advances the number after the consent prompt has been answered, on this
+        /// page or, for a page that the timer opened, on the first one; until then, ticks do nothing.
         /// </summary>
         private bool bLockScreenResponse;
+        private DispatcherTimer timer;
 
         public MainPage()
         {
@@ -51,7 +52,7 @@ namespace Fibonacci
             adControl1 = GetNewAdControl(adUnits[rng.Next(0, 10)]);
             adControl2 = GetNewAdControl(adUnits[rng.Next(0, 10)]);
 
-            DispatcherTimer timer = new DispatcherTimer();
+            timer = new DispatcherTimer();
             // 900000 ms is 15 minutes between numbers.
             timer.Interval = TimeSpan.FromMilliseconds(900000);
             timer.Tick += (s, e) =>
@@ -94,16 +95,19 @@ namespace Fibonacci
 
         /// <summary>
         /// The banners leave the panel when the page is navigated away from; OnNavigatedTo adds
-        /// them back, so one control is never placed in two parents.
+        /// them back, so one control is never placed in two parents. The timer stops with them and
+        /// starts again there, so only the page shown moves the number on.
         /// </summary>
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
+            timer.Stop();
             ContentPanel.Children.Remove(adControl1);
             ContentPanel.Children.Remove(adControl2);
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
+            timer.Start();
             // Checking adControl1 alone is enough, because both banners are always added and
             // removed together.
             if (!ContentPanel.Children.Contains(adControl1))
@@ -130,6 +134,14 @@ namespace Fibonacci
                 {
                     bLockScreenResponse = true;
                 }
+            }
+            else
+            {
+                // Opened by the timer, after the prompt: this page moves the number on now, and the
+                // page before it leaves the back stack so that it is released.
+                bLockScreenResponse = true;
+                if (NavigationService.BackStack.Any())
+                    NavigationService.RemoveBackEntry();
             }
             // The server draws the number as a picture; the index is passed as text exactly as it
             // was received.

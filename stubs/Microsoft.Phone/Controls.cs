@@ -33,6 +33,9 @@ namespace System.Windows.Media.Imaging
     {
         static readonly HttpClient Http = new HttpClient();
 
+        // The console as it was when the picture was asked for: a fetch that ends later prints there.
+        readonly TextWriter screen = Console.Out;
+
         public Uri UriSource { get; }
 
         /// <summary>
@@ -51,13 +54,13 @@ namespace System.Windows.Media.Imaging
             {
                 using HttpResponseMessage response = await Http.GetAsync(UriSource);
                 byte[] picture = await response.Content.ReadAsByteArrayAsync();
-                Console.WriteLine($"{UriSource}: {(int)response.StatusCode} {response.Content.Headers.ContentType}, {picture.Length} bytes");
+                screen.WriteLine($"{UriSource}: {(int)response.StatusCode} {response.Content.Headers.ContentType}, {picture.Length} bytes");
                 if (response.IsSuccessStatusCode)
                     File.WriteAllBytes("screen.png", picture);
             }
             catch (Exception e)
             {
-                Console.WriteLine($"{UriSource}: {e.Message}");
+                screen.WriteLine($"{UriSource}: {e.Message}");
             }
         }
     }
@@ -72,16 +75,32 @@ namespace System.Windows.Threading
         /// </summary>
         public static TimeProvider Clock { get; set; } = TimeProvider.System;
 
-        // Started timers go on for as long as the app runs; their ticks run one at a time.
+        // Started timers go on until they are stopped; their ticks run one at a time.
         static readonly List<ITimer> Running = new List<ITimer>();
+
+        ITimer timer;
 
         public TimeSpan Interval { get; set; }
         public event EventHandler Tick;
 
+        /// <summary>
+        /// Starts the timer; a timer already started goes on as it was.
+        /// </summary>
         public void Start()
         {
             lock (Running)
-                Running.Add(Clock.CreateTimer(_ => { lock (Running) Tick?.Invoke(this, EventArgs.Empty); }, null, Interval, Interval));
+                if (timer == null)
+                    Running.Add(timer = Clock.CreateTimer(_ => { lock (Running) Tick?.Invoke(this, EventArgs.Empty); }, null, Interval, Interval));
+        }
+
+        public void Stop()
+        {
+            lock (Running)
+            {
+                Running.Remove(timer);
+                timer?.Dispose();
+                timer = null;
+            }
         }
     }
 }
@@ -107,5 +126,9 @@ namespace System.Windows.Navigation
         }
 
         public void Navigate(Uri source) => frame.Navigate(source);
+
+        public IEnumerable<PhoneApplicationPage> BackStack => frame.BackStack;
+
+        public void RemoveBackEntry() => frame.RemoveBackEntry();
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Windows Phone runtime's Microsoft.Phone and for the ad service's banner: only
 // what the app uses, with no renderer; the console is the screen.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Navigation;
@@ -24,12 +25,18 @@ namespace Microsoft.Phone.Controls
         /// The page shown.
         /// </summary>
         public PhoneApplicationPage Content { get; private set; }
+
+        /// <summary>
+        /// The pages left by forward navigations, the newest last.
+        /// </summary>
+        internal List<PhoneApplicationPage> BackStack { get; } = new List<PhoneApplicationPage>();
+
         public event EventHandler<NavigationEventArgs> Navigated;
         public event EventHandler<NavigationFailedEventArgs> NavigationFailed;
 
         /// <summary>
         /// Opens the page whose XAML, in the app's assembly, the uri's path names, hands it the
-        /// uri's query string, and leaves the page shown before.
+        /// uri's query string, and puts the page shown before on the back stack.
         /// </summary>
         public void Navigate(Uri source)
         {
@@ -51,11 +58,18 @@ namespace Microsoft.Phone.Controls
             page.NavigationService = new NavigationService(this);
             var e = new NavigationEventArgs();
             Content?.OnNavigatedFrom(e);
+            if (Content != null)
+                BackStack.Add(Content);
             Content = page;
             page.OnNavigatedTo(e);
             Console.WriteLine(source);
             Navigated?.Invoke(this, e);
         }
+
+        /// <summary>
+        /// Removes the newest page from the back stack; throws when there is none.
+        /// </summary>
+        internal void RemoveBackEntry() => BackStack.RemoveAt(BackStack.Count - 1);
     }
 }
 

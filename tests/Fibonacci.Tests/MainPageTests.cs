@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Navigation;
 using System.Windows.Threading;
@@ -64,9 +65,10 @@ public class MainPageTests
     [Fact]
     public void TimerAdvancesTheIndexEveryFifteenMinutesOnceTheDialogIsAnswered()
     {
-        MainPage unanswered = Open("/MainPage.xaml?i=5");
+        // A page opened with an index comes after the dialog, and goes on from that index.
+        Open("/MainPage.xaml?i=5");
         clock.Advance(TimeSpan.FromMinutes(15));
-        Assert.Same(unanswered, app.RootFrame.Content);
+        Assert.Equal("6", ShownIndex());
 
         MainPage answered = Open("/MainPage.xaml", "Cancel");
         clock.Advance(TimeSpan.FromMinutes(14));
@@ -76,6 +78,28 @@ public class MainPageTests
         for (int tick = 2; tick <= 152; tick++)
             clock.Advance(TimeSpan.FromMinutes(15));
         Assert.Equal("0", ShownIndex());
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    WeakReference OpenFirstPage() => new WeakReference(Open("/MainPage.xaml", "OK"));
+
+    [Fact]
+    public void OnlyTheShownPageTicksAndPagesLeftBehindAreReleased()
+    {
+        WeakReference first = OpenFirstPage();
+        clock.Advance(TimeSpan.FromMinutes(15));
+        clock.Advance(TimeSpan.FromMinutes(15));
+        GC.Collect();
+        Assert.False(first.IsAlive);
+
+        PhoneApplicationPage shown = app.RootFrame.Content;
+        Assert.Equal("2", ShownIndex());
+        shown.OnNavigatedFrom(new NavigationEventArgs());
+        clock.Advance(TimeSpan.FromMinutes(15));
+        Assert.Same(shown, app.RootFrame.Content);
+        shown.OnNavigatedTo(new NavigationEventArgs());
+        clock.Advance(TimeSpan.FromMinutes(15));
+        Assert.Equal("3", ShownIndex());
     }
 
     [Fact]

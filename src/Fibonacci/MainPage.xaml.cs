@@ -48,9 +48,9 @@ namespace Fibonacci
             // may use the same id.
             string[] adUnits = { "AD_UNIT_ID_0", "AD_UNIT_ID_1", "AD_UNIT_ID_2", "AD_UNIT_ID_3", "AD_UNIT_ID_4", "AD_UNIT_ID_5", "AD_UNIT_ID_6", "AD_UNIT_ID_7", "AD_UNIT_ID_8", "AD_UNIT_ID_9" };
             Random rng = new Random();
-            // Random.Next's upper bound is exclusive, so 0 to 9 covers every entry of adUnits.
-            adControl1 = GetNewAdControl(adUnits[rng.Next(0, 10)]);
-            adControl2 = GetNewAdControl(adUnits[rng.Next(0, 10)]);
+            // Random.Next's upper bound is exclusive, so every entry of adUnits can be picked.
+            adControl1 = GetNewAdControl(adUnits[rng.Next(0, adUnits.Length)]);
+            adControl2 = GetNewAdControl(adUnits[rng.Next(0, adUnits.Length)]);
 
             timer = new DispatcherTimer();
             // 900000 ms is 15 minutes between numbers.
